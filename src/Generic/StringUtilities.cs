@@ -98,9 +98,9 @@ namespace Generic {
         public static string StripDateTimeStringToTimeOnly(string psDateTimeString) {
             string sTime = "";
             try { 
-                // Takes five characters from index 11, so "12-Apr-2008 11:33:55" gives "11:33"; a
+                // Takes five characters from index 12, so "12-Apr-2008 11:33:55" gives "11:33"; a
                 // shorter string gives an empty result.
-                sTime = psDateTimeString.Substring(11, 5);
+                sTime = psDateTimeString.Substring(12, 5);
             }
             catch {
                 
