@@ -1,0 +1,77 @@
+namespace Generic.Tests {
+	using System.Collections;
+	using System.Data.SqlClient;
+	using System.Web.UI.WebControls;
+	using Xunit;
+
+	public class SqlParserTests : IClassFixture<SqlServerFixture> {
+		private string msConnectionString;
+
+		public SqlParserTests(SqlServerFixture sfServer) {
+			msConnectionString = sfServer.msConnectionString;
+		}
+
+		private SqlParser Connect(SqlParser spParser) {
+			spParser.ChangeConnectionString(msConnectionString);
+			return spParser;
+		}
+
+		private static Hashtable Values(params object[] oaKeysAndValues) {
+			Hashtable htValues = new Hashtable();
+			for (int i = 0; i < oaKeysAndValues.Length; i += 2) htValues[oaKeysAndValues[i]] = oaKeysAndValues[i + 1];
+			return htValues;
+		}
+
+		// Creates a table of three offices, each inserted by a parameterised doUpdate.
+		private void CreateOffices(string sTable) {
+			Connect(new SqlParser("CREATE TABLE " + sTable + " (Id int, Name varchar(50))")).doUpdate();
+			foreach (object[] oaOffice in new[] { new object[] { 1, "Leeds" }, new object[] { 2, "York" }, new object[] { 3, "Hull" } }) {
+				Connect(new SqlParser("INSERT INTO " + sTable + " (Id, Name) VALUES (@Id, @Name)", Values("@Id", oaOffice[0], "@Name", oaOffice[1]))).doUpdate();
+			}
+		}
+
+		[Fact]
+		public void InsertWithDoUpdateThenReadBackWithAParameter() {
+			CreateOffices("Inserted");
+			SqlDataReader drOffices = Connect(new SqlParser("SELECT Id, Name FROM Inserted WHERE Id >= @Id ORDER BY Id", Values("@Id", 2))).ReturnReaderFromSQL();
+			Assert.True(drOffices.Read());
+			Assert.Equal(2, drOffices.GetInt32(0));
+			Assert.Equal("York", drOffices.GetString(1));
+			Assert.True(drOffices.Read());
+			Assert.Equal("Hull", drOffices["Name"]);
+			Assert.False(drOffices.Read());
+			drOffices.Close();
+		}
+
+		[Fact]
+		public void StoredProcedureWithAParameter() {
+			CreateOffices("Procedures");
+			Connect(new SqlParser("CREATE PROCEDURE [dbo].[GetOffices] @Id int AS SELECT Name FROM Procedures WHERE Id = @Id")).doUpdate();
+			SqlDataReader drOffices = Connect(new SqlParser("[dbo].[GetOffices]", Values("@Id", 3))).ReturnReaderFromSQL();
+			Assert.True(drOffices.Read());
+			Assert.Equal("Hull", drOffices.GetString(0));
+			Assert.False(drOffices.Read());
+			drOffices.Close();
+		}
+
+		[Fact]
+		public void PopulateADropDownListBoxWithAndWithoutItsParameter() {
+			CreateOffices("DropDown");
+			SqlParser spParser = Connect(new SqlParser("SELECT Id, Name FROM DropDown WHERE Id >= @Id ORDER BY Id", Values("@Id", 1)));
+			DropDownList ddlOffices = new DropDownList();
+			SqlParser.PopulateADropDownListBox(ref ddlOffices, spParser.GetSqlDataAdapter().SelectCommand);
+			Assert.Equal(3, ddlOffices.Items.Count);
+			Assert.Equal("2", ddlOffices.Items.FindByText("York").Value);
+			ddlOffices.Items.Clear();
+			SqlParser.PopulateADropDownListBox(ref ddlOffices, spParser.GetSqlDataAdapter().SelectCommand, "@Id", "3");
+			Assert.Equal("Hull", ddlOffices.Items[0].Text);
+			Assert.Single(ddlOffices.Items);
+		}
+
+		[Fact]
+		public void MissingTableThrowsSqlException() {
+			SqlException seError = Assert.Throws<SqlException>(() => Connect(new SqlParser("SELECT Id FROM NoSuchTable")).ReturnReaderFromSQL());
+			Assert.Contains("no such table", seError.Message);
+		}
+	}
+}
