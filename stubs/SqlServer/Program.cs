@@ -32,7 +32,7 @@ namespace SqlServerStandIn {
 		// Tokens and DONE status bits of the TDS protocol.
 		private const byte COLMETADATA = 0x81, ROW = 0xD1, DONE = 0xFD, DONEPROC = 0xFE, DONEINPROC = 0xFF;
 		private const byte ERROR = 0xAA, ENVCHANGE = 0xE3, LOGINACK = 0xAD, RETURNSTATUS = 0x79;
-		private const ushort DONE_MORE = 0x01, DONE_ERROR = 0x02, DONE_COUNT = 0x10, DONE_ATTN = 0x20;
+		private const ushort DONE_MORE = 0x01, DONE_ERROR = 0x02, DONE_COUNT = 0x10;
 		private const ushort SELECT_COMMAND = 0xC1;
 		// SQL_Latin1_General_CP1_CI_AS: code page 1252, which Latin1 decodes for the values sent here.
 		private static readonly byte[] COLLATION = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
@@ -62,7 +62,6 @@ namespace SqlServerStandIn {
 					else if (bType == 0x10) Login(baMessage);
 					else if (bType == 0x01) Execute(Encoding.Unicode.GetString(baMessage, AllHeadersLength(baMessage), baMessage.Length - AllHeadersLength(baMessage)), new Dictionary<string, object>(), DONE);
 					else if (bType == 0x03) Rpc(new BinaryReader(new MemoryStream(baMessage, AllHeadersLength(baMessage), baMessage.Length - AllHeadersLength(baMessage)), Encoding.Unicode));
-					else if (bType == 0x06) Done(DONE, DONE_ATTN, 0, 0);
 					Send();
 				}
 			}
