@@ -102,11 +102,10 @@ namespace Generic {
 			// "OfficeId" becomes "@OfficeId".
 			sqlSelectCommand1 = BuildParametersUp(sqlSelectCommand1, phtUsersSqlInputValues);
 
-			// This lookup uses the raw key, so a key without "@" is looked up under a name
-			// BuildParametersUp never created, and the value is written again as the original
-			// object rather than its string.
+			// Each parameter is looked up under the name BuildParametersUp gave it, and the value
+			// is written again as the original object rather than its string.
 			foreach (Object sHashTableKey in phtUsersSqlInputValues.Keys) {
-				sqlDataAdapter1.SelectCommand.Parameters[sHashTableKey.ToString()].Value = phtUsersSqlInputValues[sHashTableKey.ToString()];
+				sqlDataAdapter1.SelectCommand.Parameters[(sHashTableKey.ToString().IndexOf("@") != 0 ? "@" : "") + sHashTableKey.ToString()].Value = phtUsersSqlInputValues[sHashTableKey.ToString()];
 			}
 			sqlDataAdapter1.SelectCommand = sqlSelectCommand1;
 			sqlSelectCommand1.CommandText = pszSQLStatement;
@@ -119,12 +118,12 @@ namespace Generic {
 		}
 
 		public static string[] GetADataRowAsStringArray(System.Data.SqlClient.SqlCommand cmd) {
-			// SingleRow returns at most one row; with no rows, GetValues is called after a failed
+			// SingleRow returns at most one row; with no rows, the values are read after a failed
 			// Read.
 			System.Data.SqlClient.SqlDataReader read = cmd.ExecuteReader(System.Data.CommandBehavior.SingleRow);
 			String[]names=new String[read.FieldCount];
 			read.Read();
-			read.GetValues(names);
+			for (int i = 0; i < names.Length; i++) names[i] = read[i].ToString();
 			read.Close();
 			return names;
 		}
@@ -223,7 +222,7 @@ namespace Generic {
 		}
         
 		public string ReturnValueFromSQL() {
-			return "not finished yet !";
+			return Convert.ToString(sqlSelectCommand1.ExecuteScalar());
 		}
 
 		/// <summary>
@@ -245,8 +244,9 @@ namespace Generic {
 		}
 
 		/// <summary>
-		/// Returns CONNECTED_MESSAGE on success or the exception text on failure; callers compare
-		/// against that exact string.
+		/// Fills Table1 with the statement's rows, replacing those of an earlier call, and returns
+		/// CONNECTED_MESSAGE on success or the exception text on failure; callers compare against
+		/// that exact string.
 		/// </summary>
 		private string CommonConnection(string pszSQLStatement) {
 			//common connection elements the same :
@@ -258,6 +258,8 @@ namespace Generic {
 				if (sqlConnection1.State != System.Data.ConnectionState.Open) {
 					sqlConnection1.Open();
 				}
+				dataTable1.Clear();
+				sqlDataAdapter1.Fill(dataTable1);
 				return CONNECTED_MESSAGE;
 			}
 			catch (System.Exception e) {
@@ -277,8 +279,7 @@ namespace Generic {
 
         
 		/// <summary>
-		/// The XML comes from dataSet1, which nothing here fills, so it reflects whatever the
-		/// adapter has loaded.
+		/// The XML comes from dataSet1, which CommonConnection fills with the statement's rows.
 		/// </summary>
 		public string SqlToXML() {
 			SetXMLReturned(true);

@@ -69,6 +69,44 @@ namespace Generic.Tests {
 		}
 
 		[Fact]
+		public void BuildInsertStatementWithPlainKeysThroughDoUpdate() {
+			Connect(new SqlParser("CREATE TABLE Plain (Id int, Name varchar(50))")).doUpdate();
+			Hashtable htOffice = Values("Id", 7, "Name", "Ripon");
+			Connect(new SqlParser(StringUtilities.BuildInsertStatement("Plain", htOffice), htOffice)).doUpdate();
+			Assert.Equal("Ripon", Connect(new SqlParser("SELECT Name FROM Plain WHERE Id = @Id", Values("Id", 7))).ReturnValueFromSQL());
+		}
+
+		[Fact]
+		public void SqlToDataSetAndSqlToXmlGiveTheStatementsRows() {
+			CreateOffices("Filled");
+			SqlParser spParser = Connect(new SqlParser("SELECT Id, Name FROM Filled WHERE Id >= @Id ORDER BY Id", Values("Id", 2)));
+			spParser.KeepConnectionAlive(false);
+			System.Data.DataTable dtOffices = spParser.SqlToDataSet().Tables["Table1"];
+			Assert.Equal(2, dtOffices.Rows.Count);
+			Assert.Equal("York", dtOffices.Rows[0]["Name"]);
+			Assert.Equal(2, spParser.SqlToDataSet().Tables[0].Rows.Count);
+			spParser.ChangeSqlStatement("SELECT Id, Name FROM Filled WHERE Id > @Id");
+			Assert.Equal("<NewDataSet>\r\n  <Table1>\r\n    <Id>3</Id>\r\n    <Name>Hull</Name>\r\n  </Table1>\r\n</NewDataSet>".Replace("\r\n", System.Environment.NewLine), spParser.SqlToXML());
+			spParser.ChangeSqlStatement("SELECT Id FROM NoSuchTable");
+			Assert.Null(spParser.SqlToDataSet());
+			Assert.Contains("no such table", spParser.SqlToXML());
+		}
+
+		[Fact]
+		public void ReturnValueFromSqlGivesTheFirstColumnOfTheFirstRow() {
+			CreateOffices("Counted");
+			Assert.Equal("3", Connect(new SqlParser("SELECT COUNT(*) FROM Counted")).ReturnValueFromSQL());
+			Assert.Equal("", Connect(new SqlParser("SELECT Name FROM Counted WHERE Id = 9")).ReturnValueFromSQL());
+		}
+
+		[Fact]
+		public void GetADataRowAsStringArrayGivesEachValueAsItsString() {
+			CreateOffices("Row");
+			SqlCommand cmdOffice = Connect(new SqlParser("SELECT Id, Name FROM Row WHERE Id = @Id", Values("Id", 2))).GetSqlDataAdapter().SelectCommand;
+			Assert.Equal(new[] { "2", "York" }, SqlParser.GetADataRowAsStringArray(cmdOffice));
+		}
+
+		[Fact]
 		public void MissingTableThrowsSqlException() {
 			SqlException seError = Assert.Throws<SqlException>(() => Connect(new SqlParser("SELECT Id FROM NoSuchTable")).ReturnReaderFromSQL());
 			Assert.Contains("no such table", seError.Message);
