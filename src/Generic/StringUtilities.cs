@@ -515,9 +515,6 @@ namespace Generic {
 				//if an email is 7 characters or fewer it means some invalid string
 				if (szPassedString.Length <= 7)  szPassedString = " ";
 				//here's the bits we're going to allow for now
-				int iEmailBreak = szPassedString.IndexOf("");
-				if (iEmailBreak != -1) szPassedString = szPassedString.Replace("", " ");
-				szPassedString = szPassedString.Replace("", " ");
 				szPassedString = szPassedString.Replace("<", " ");
 				szPassedString = szPassedString.Replace(">", " ");
 				szPassedString = szPassedString.Replace("[", " ");
@@ -532,16 +529,11 @@ namespace Generic {
 				szPassedString = szPassedString.Replace(";", " ");
 				szPassedString = szPassedString.Replace("\n", " ");
 				szPassedString = szPassedString.Replace("\r", " ");
-				szPassedString = szPassedString.Replace("", " ");
-				szPassedString = szPassedString.Replace("", " ");
-				szPassedString = szPassedString.Replace("", " ");
 				szPassedString = szPassedString.Replace("\t", " ");
-				szPassedString = szPassedString.Replace("", " ");
 				szPassedString = szPassedString.Replace("title=3D", " ");
 				szPassedString = szPassedString.Replace("=", " ");
 				szPassedString = szPassedString.Replace("=20", " ");
 				szPassedString = szPassedString.Replace("/", " ");
-				szPassedString = szPassedString.Replace("", " ");
 
 
 				// Anything of 50 characters or more after cleaning gives an empty string.
@@ -895,6 +887,8 @@ namespace Generic {
 				return "Card";
 			}else if ("T".Equals(psPaymentType)) {
 				return "Tab";
+			}else if ("S".Equals(psPaymentType)) {
+				return "In Shop";
 			}else if ("V".Equals(psPaymentType)) {
 				return "Voucher";
 			}

@@ -13,6 +13,7 @@ namespace Generic.Tests {
 			Assert.Equal("Cheque", StringUtilities.doDecodePaymentType(PaymentType.Cheque));
 			Assert.Equal("Card", StringUtilities.doDecodePaymentType(PaymentType.CreditCard));
 			Assert.Equal("Tab", StringUtilities.doDecodePaymentType(PaymentType.Tab));
+			Assert.Equal("In Shop", StringUtilities.doDecodePaymentType(PaymentType.InShop));
 			Assert.Equal("Voucher", StringUtilities.doDecodePaymentType(PaymentType.Voucher));
 			Assert.Equal("", StringUtilities.doDecodePaymentType("c"));
 		}
@@ -52,6 +53,21 @@ namespace Generic.Tests {
 			Assert.True(StringUtilities.RecursivelyEvaluateFormula("(('Payment Taken') AND (NOT 'Refunded'))", sStatus));
 			Assert.False(StringUtilities.RecursivelyEvaluateFormula("(('Payment Taken') AND ('Refunded'))", sStatus));
 			Assert.False(StringUtilities.RecursivelyEvaluateFormula("NOT 'Payment Taken'", sStatus));
+		}
+
+		[Fact]
+		public void EmailAddressesAreExtracted() {
+			Assert.Equal("fred@example.com", StringUtilities.ExtractTheEmailAddressFromThisString("<fred@example.com>"));
+			Assert.Equal("fred@example.com", StringUtilities.ExtractTheEmailAddressFromThisString("Fred Bloggs <fred@example.com>", " "));
+			Assert.Equal("c@z.com", StringUtilities.ExtractTheEmailAddressFromThisString("a@x.com,b@y.com,c@z.com", ",", 2));
+		}
+
+		[Fact]
+		public void RemoveCommonIllegalEmailCharactersCleansOrBlanks() {
+			Assert.Equal(" fred@example.com ", StringUtilities.RemoveCommonIllegalEmailCharacters("'fred@example.com'"));
+			Assert.Equal(" ", StringUtilities.RemoveCommonIllegalEmailCharacters("no address here"));
+			Assert.Equal(" ", StringUtilities.RemoveCommonIllegalEmailCharacters("a@b.com"));
+			Assert.Equal("", StringUtilities.RemoveCommonIllegalEmailCharacters(new string('a', 40) + "@example.com"));
 		}
 
 		[Fact]
