@@ -165,16 +165,12 @@ namespace Generic {
 
 		}
 
+		/// <summary>
+		/// Writes the text of a Word document (.docx), one line for each paragraph, to the text
+		/// file, replacing it; a missing document throws.
+		/// </summary>
 		public static void ConvertWordFileToTextFile( string spWordFileName, string spTextFileName ) {
-			//We need a bunch of objects to be missing
-			//since .DOC files support so many options!
-			object fileName = spWordFileName;
-			object oFalse = false;
-			object oTrue = true;
-			object oMissing = System.Reflection.Missing.Value;
-
-
-			object format = spTextFileName; //this is our save extension !!
+			SaveStringToFile(ReadAWordFileAndReturnInAString(spWordFileName), spTextFileName);
 		}
 
 		#region GetValuesOn
@@ -673,13 +669,20 @@ namespace Generic {
 		#region ReadAWordFileAndReturnInAString
 
 		/// <summary>
-		/// .net .net,.net,c#
+		/// returns the text of a Word document (.docx), one line for each paragraph; a missing
+		/// file throws.
 		/// </summary>
 		/// <returns></returns>
 		#endregion
         public static string ReadAWordFileAndReturnInAString(string spFileName) {
-			string syRetVal = ".net .net .net c#";
-
+			string syRetVal = "";
+			using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument wdDocument = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(spFileName, false)) {
+				List<string> lParagraphs = new List<string>();
+				foreach (DocumentFormat.OpenXml.Wordprocessing.Paragraph pParagraph in wdDocument.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.Paragraph>()) {
+					lParagraphs.Add(pParagraph.InnerText);
+				}
+				syRetVal = string.Join("\r\n", lParagraphs);
+			}
 			return syRetVal;
 		}
 

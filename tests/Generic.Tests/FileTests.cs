@@ -1,6 +1,9 @@
 namespace Generic.Tests {
 	using System;
 	using System.IO;
+	using DocumentFormat.OpenXml;
+	using DocumentFormat.OpenXml.Packaging;
+	using DocumentFormat.OpenXml.Wordprocessing;
 	using Xunit;
 
 	public class FileTests : IDisposable {
@@ -33,6 +36,18 @@ namespace Generic.Tests {
 			StringUtilities.RemoveChunkFromFile(sFile, "begin", "end");
 			Assert.Equal("keep\r\nlast\r\n\r\n", StringUtilities.GetAFileNameReturnTheContentsAsText(sFile));
 			Assert.Throws<FileNotFoundException>(() => StringUtilities.GetAFileNameReturnTheContentsAsText(sFile + ".no"));
+		}
+
+		[Fact]
+		public void WordDocumentTextOneLineAParagraph() {
+			string sDocument = Path.Combine(msDirectory, "e.docx"), sText = Path.Combine(msDirectory, "e.txt");
+			using (WordprocessingDocument wdDocument = WordprocessingDocument.Create(sDocument, WordprocessingDocumentType.Document)) {
+				wdDocument.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("First"))), new Paragraph(new Run(new Text("Second")))));
+			}
+			Assert.Equal("First\r\nSecond", StringUtilities.ReadAWordFileAndReturnInAString(sDocument));
+			StringUtilities.ConvertWordFileToTextFile(sDocument, sText);
+			Assert.Equal("First\r\nSecond\r\n", StringUtilities.GetAFileNameReturnTheContentsAsText(sText));
+			Assert.Throws<FileNotFoundException>(() => StringUtilities.ReadAWordFileAndReturnInAString(sText + ".docx"));
 		}
 
 		[Fact]
