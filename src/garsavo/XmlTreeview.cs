@@ -119,9 +119,9 @@ namespace garsavo
 		/// <returns>True if successful, false if exeption was raised.</returns>
 		public bool LoadXml(XmlDocument doc)
 		{
-			// Previous contents of Nodes are not cleared here, so the root is appended after any
-			// nodes already in the tree. Error is also not reset, so an error left from an earlier
-			// call makes this return false.
+			// Each load starts with no error and replaces the tree's contents.
+			Error = null;
+			this.Nodes.Clear();
 			sourceXml = doc;
 			AddTreeNode(sourceXml.DocumentElement, null);
 
@@ -149,8 +149,9 @@ namespace garsavo
 			XmlDocument doc = new XmlDocument();
 			System.IO.StreamReader strmReader = null;
 
-			// Clears the tree before any failure path, so a failed load leaves the control empty
-			// rather than showing the previous document.
+			// Clears the tree and the error before any failure path, so a failed load leaves the
+			// control empty rather than showing the previous document.
+			Error = null;
 			this.Nodes.Clear();
 
 			try
@@ -239,10 +240,10 @@ namespace garsavo
 					if (UseStandardImageIndexForSelected == true) t.SelectedImageIndex = DefaultImageIndex;
 					else t.SelectedImageIndex = DefaultSelectedImageIndex;
 				}
-				// The handler runs only when an ImageList is set, and its returned node is what
-				// gets recursed into, so it should be the node already added to tCol.
-				if (addNodeHandler != null) t = addNodeHandler(xNode, t);
 			}
+			// The handler's returned node is what gets recursed into, so it should be the node
+			// already added to tCol.
+			if (addNodeHandler != null) t = addNodeHandler(xNode, t);
 			return t;
 		}
 
@@ -399,9 +400,9 @@ namespace garsavo
 			// Get elements from tree and create a parent node.
 			XmlElement PRelement = GetTreeNodeXml(this.Nodes[0]);
 			doc.AppendChild(doc.CreateElement(GetTreeNodeXml(this.Nodes[0]).Name));
-			// Setting InnerText replaces all children with one text node; child elements are
-			// rebuilt afterwards by AddXmlNode.
-			doc.DocumentElement.InnerText = PRelement.InnerText;
+			// Only a root without child elements takes its text; child elements are rebuilt
+			// afterwards by AddXmlNode.
+			if (this.Nodes[0].Nodes.Count == 0) doc.DocumentElement.InnerText = PRelement.InnerText;
 			
 			// Add attributes.
 			for(int i=0; i<=PRelement.Attributes.Count-1; i++)
@@ -411,8 +412,8 @@ namespace garsavo
 				doc.DocumentElement.Attributes.Append(newAtt);
 			}				
 			
-			// The root tree node is passed together with the new document element; since it has
-			// children only its children are appended.
+			// The root tree node is passed together with the new document element; only its
+			// children are appended.
 			AddXmlNode(this.Nodes[0], doc.DocumentElement);
 			return doc;
 		}
@@ -422,9 +423,7 @@ namespace garsavo
 		/// </summary>		
         private void AddXmlNode(TreeNode inTreeNode, XmlNode inXmlNode)
         {
-			// For a node with children, each child's element is copied under inXmlNode; the leaf
-			// branch below handles a childless node called directly, which only happens for a root
-			// without children and appends a copy of it under itself.
+			// Each child's element is copied under inXmlNode.
 			if (inTreeNode.Nodes.Count > 0)
 			{
 				for(int i=0; i<=inTreeNode.Nodes.Count-1; i++)
@@ -433,9 +432,9 @@ namespace garsavo
 					XmlElement xl = (XmlElement)t.Tag;
 					XmlElement newElement = (XmlElement)inXmlNode.OwnerDocument.CreateElement(xl.Name);
 					XmlNode cn = inXmlNode.AppendChild(newElement);
-					// Inner text is set before child elements are appended, because setting it
-					// later would remove them.
-					cn.InnerText = xl.InnerText;
+					// Only an element without child elements takes its text, so a parent does not
+					// repeat its descendants' text.
+					if (t.Nodes.Count == 0) cn.InnerText = xl.InnerText;
 
 					// Add attributes.
 					for(int a=0; a<=xl.Attributes.Count-1; a++)
@@ -451,24 +450,6 @@ namespace garsavo
 
 					if (t.Nodes.Count > 0) AddXmlNode(t, cn);
 				}
-			}
-			else
-			{
-				XmlElement xl = (XmlElement)inTreeNode.Tag;
-				XmlElement newElement = (XmlElement)inXmlNode.OwnerDocument.CreateElement(xl.Name);
-				XmlNode cn = inXmlNode.AppendChild(newElement);
-
-				// Add attributes.
-				for(int a=0; a<=xl.Attributes.Count-1; a++)
-				{
-					XmlAttribute newAtt = inXmlNode.OwnerDocument.CreateAttribute(xl.Attributes[a].Name);
-					newAtt.Value = xl.Attributes[a].Value;
-					cn.Attributes.Append(newAtt);
-				}				
-				
-				// The returned node is not used after this point, so a replacement from the
-				// handler has no effect.
-				if (saveNodeHandler != null) cn = saveNodeHandler(inTreeNode, cn);
 			}
 		}
 
