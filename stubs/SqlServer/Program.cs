@@ -101,12 +101,11 @@ namespace SqlServerStandIn {
 		private void Send() {
 			byte[] baReply = mmsReply.ToArray();
 			int iChunk = miPacketSize - 8, iPacket = 1;
-			for (int iOffset = 0; iOffset < baReply.Length || iOffset == 0; iOffset += iChunk, iPacket++) {
+			for (int iOffset = 0; iOffset < baReply.Length; iOffset += iChunk, iPacket++) {
 				int iLength = Math.Min(iChunk, baReply.Length - iOffset);
-				bool bLast = iOffset + iLength >= baReply.Length;
+				bool bLast = iOffset + iLength == baReply.Length;
 				mStream.Write(new byte[] { 0x04, (byte)(bLast ? 1 : 0), (byte)((iLength + 8) >> 8), (byte)(iLength + 8), 0, 0x33, (byte)iPacket, 0 }, 0, 8);
 				mStream.Write(baReply, iOffset, iLength);
-				if (bLast) break;
 			}
 			mmsReply.SetLength(0);
 		}
