@@ -118,12 +118,12 @@ namespace Generic {
 		}
 
 		public static string[] GetADataRowAsStringArray(System.Data.SqlClient.SqlCommand cmd) {
-			// SingleRow returns at most one row; with no rows, the values are read after a failed
-			// Read.
+			// SingleRow returns at most one row; with no rows, each entry stays null.
 			System.Data.SqlClient.SqlDataReader read = cmd.ExecuteReader(System.Data.CommandBehavior.SingleRow);
 			String[]names=new String[read.FieldCount];
-			read.Read();
-			for (int i = 0; i < names.Length; i++) names[i] = read[i].ToString();
+			if (read.Read()) {
+				for (int i = 0; i < names.Length; i++) names[i] = read[i].ToString();
+			}
 			read.Close();
 			return names;
 		}
@@ -189,8 +189,8 @@ namespace Generic {
 
 
 		/// <summary>
-		/// Types other than int, string, DateTime and decimal get no parameter added, and the Value
-		/// assignment then looks up a name that does not exist.
+		/// Types other than int, string, DateTime and decimal get a VarChar parameter, as the value is
+		/// written as its string.
 		/// </summary>
 		public System.Data.SqlClient.SqlCommand BuildParametersUp(System.Data.SqlClient.SqlCommand nPassedInCommandObject, System.Collections.Hashtable nhtUsersSqlInputValues) {
 			string szKey = "";
@@ -209,6 +209,8 @@ namespace Generic {
 					nPassedInCommandObject.Parameters.Add(new System.Data.SqlClient.SqlParameter(szParameterSymbol + szKey, System.Data.SqlDbType.SmallDateTime));
 				} else if (szType == DEFAULT_DECIMAL_HANDLER) {
 					nPassedInCommandObject.Parameters.Add(new System.Data.SqlClient.SqlParameter(szParameterSymbol + szKey, System.Data.SqlDbType.Decimal));
+				} else {
+					nPassedInCommandObject.Parameters.Add(new System.Data.SqlClient.SqlParameter(szParameterSymbol + szKey, System.Data.SqlDbType.VarChar));
 				}
 				// The value is always stored as its string, so a DateTime passes through its
 				// ToString form and is parsed by the provider.
@@ -227,10 +229,11 @@ namespace Generic {
 
 		/// <summary>
 		/// Sets the connection string and opens the connection straight away; an open connection is
-		/// left open.
+		/// closed first, as its connection string cannot change while open.
 		/// </summary>
 		public void ChangeConnectionString(string pszConnectionString) {
 			mszConnectionString = pszConnectionString;
+			if (sqlConnection1.State == System.Data.ConnectionState.Open) sqlConnection1.Close();
 			sqlConnection1.ConnectionString = mszConnectionString;
 			if (sqlConnection1.State != System.Data.ConnectionState.Open) {
 				sqlConnection1.Open();

@@ -95,7 +95,8 @@ namespace Generic.Tests {
 		[Fact]
 		public void ReturnValueFromSqlGivesTheFirstColumnOfTheFirstRow() {
 			CreateOffices("Counted");
-			Assert.Equal("3", Connect(new SqlParser("SELECT COUNT(*) FROM Counted")).ReturnValueFromSQL());
+			Assert.Equal("3", Connect(Connect(new SqlParser("SELECT COUNT(*) FROM Counted"))).ReturnValueFromSQL());
+			Assert.Equal("True", Connect(new SqlParser("SELECT @Shown", Values("Shown", true))).ReturnValueFromSQL());
 			Assert.Equal("", Connect(new SqlParser("SELECT Name FROM Counted WHERE Id = 9")).ReturnValueFromSQL());
 		}
 
@@ -104,6 +105,8 @@ namespace Generic.Tests {
 			CreateOffices("Row");
 			SqlCommand cmdOffice = Connect(new SqlParser("SELECT Id, Name FROM Row WHERE Id = @Id", Values("Id", 2))).GetSqlDataAdapter().SelectCommand;
 			Assert.Equal(new[] { "2", "York" }, SqlParser.GetADataRowAsStringArray(cmdOffice));
+			cmdOffice.Parameters["@Id"].Value = 9;
+			Assert.Equal(new string[2], SqlParser.GetADataRowAsStringArray(cmdOffice));
 		}
 
 		[Fact]
