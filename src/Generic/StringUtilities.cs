@@ -336,10 +336,12 @@ namespace Generic {
 		}
 
 		/// <summary>
-		/// Reads the file without the skipped block and rewrites it in place.
+		/// Reads the file without the skipped block and rewrites it in place; the text's last line
+		/// break is left to SaveStringToFile, which adds one.
 		/// </summary>
 		public static void RemoveChunkFromFile(string psPathAndFileName, string psSearchFor, string psStopAfter) {
 			string szFileText = GetAFileNameReturnTheContentsAsText(psPathAndFileName,  psSearchFor,  psStopAfter);
+			if (szFileText.EndsWith("\r\n")) szFileText = szFileText.Substring(0, szFileText.Length - 2);
 			SaveStringToFile(szFileText, psPathAndFileName);
 		}
 
@@ -527,8 +529,8 @@ namespace Generic {
 				szPassedString = szPassedString.Replace("\r", " ");
 				szPassedString = szPassedString.Replace("\t", " ");
 				szPassedString = szPassedString.Replace("title=3D", " ");
-				szPassedString = szPassedString.Replace("=", " ");
 				szPassedString = szPassedString.Replace("=20", " ");
+				szPassedString = szPassedString.Replace("=", " ");
 				szPassedString = szPassedString.Replace("/", " ");
 
 
@@ -604,9 +606,10 @@ namespace Generic {
 				//find the "AT" and go backwards, this should work fine when there's
 				//say pontificate incorrect email addresses in the server - so 1@2@3@b@a.com
 				//will still reduce to this most valid email - b@a.com
-				iEmailAts = szPassedString.IndexOf("@", iPlace);
+				// The "@" is found in the cleaned text, which can be shorter or hold none.
 				szPassedString = RemoveCommonIllegalEmailCharacters(szPassedString);
-				iPlace = szPassedString.LastIndexOf(DELIMITER, iEmailAts);
+				iEmailAts = szPassedString.IndexOf("@", iPlace);
+				iPlace = iEmailAts < 0 ? -1 : szPassedString.LastIndexOf(DELIMITER, iEmailAts);
 			}
 			iEmailEnds = szPassedString.IndexOf(DELIMITER, iPlace + 1);
 			if (iEmailEnds < 1) {

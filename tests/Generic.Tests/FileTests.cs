@@ -34,7 +34,7 @@ namespace Generic.Tests {
 			Assert.Equal("keep\r\nlast\r\n", StringUtilities.GetAFileNameReturnTheContentsAsText(sFile, "begin", "END"));
 			Assert.Equal("keep\r\n", StringUtilities.GetAFileNameReturnTheContentsAsText(sFile, "begin", "never"));
 			StringUtilities.RemoveChunkFromFile(sFile, "begin", "end");
-			Assert.Equal("keep\r\nlast\r\n\r\n", StringUtilities.GetAFileNameReturnTheContentsAsText(sFile));
+			Assert.Equal("keep\r\nlast\r\n", StringUtilities.GetAFileNameReturnTheContentsAsText(sFile));
 			Assert.Throws<FileNotFoundException>(() => StringUtilities.GetAFileNameReturnTheContentsAsText(sFile + ".no"));
 		}
 

@@ -60,6 +60,8 @@ namespace Generic.Tests {
 			Assert.Equal("fred@example.com", StringUtilities.ExtractTheEmailAddressFromThisString("<fred@example.com>"));
 			Assert.Equal("fred@example.com", StringUtilities.ExtractTheEmailAddressFromThisString("Fred Bloggs <fred@example.com>", " "));
 			Assert.Equal("c@z.com", StringUtilities.ExtractTheEmailAddressFromThisString("a@x.com,b@y.com,c@z.com", ",", 2));
+			Assert.Equal("", StringUtilities.ExtractTheEmailAddressFromThisString("no address here"));
+			Assert.Equal("", StringUtilities.ExtractTheEmailAddressFromThisString("ab@c.de"));
 		}
 
 		[Fact]
