@@ -158,7 +158,7 @@ namespace garsavo
 			{
 				strmReader = new System.IO.StreamReader(path);
 			}
-			catch (System.IO.FileNotFoundException IOex)
+			catch (System.IO.IOException IOex)
 			{
 				Error = IOex;
 				return false;
@@ -232,7 +232,7 @@ namespace garsavo
 				{
 					t.ImageIndex = (int)TreeNodeImages[xNode.Name];
 					if (UseStandardImageIndexForSelected == true) t.SelectedImageIndex = (int)TreeNodeImages[xNode.Name];
-					else t.SelectedImageIndex = (int)TreeNodeSelectedImages[xNode.Name];
+					else t.SelectedImageIndex = TreeNodeSelectedImages[xNode.Name] != null ? (int)TreeNodeSelectedImages[xNode.Name] : DefaultSelectedImageIndex;
 				}
 				else
 				{
@@ -358,6 +358,10 @@ namespace garsavo
 			System.IO.FileStream fs = null;
 			try
 			{
+				// An empty tree gives no document, which fails before any file is touched.
+				XmlDocument doc = this.GetXmlDocument();
+				if (doc == null) throw new InvalidOperationException("The tree has no nodes to save.");
+
 				// Creates an empty file first when none exists; StreamWriter then overwrites it,
 				// truncating any existing content.
 				if (System.IO.File.Exists(path) == false)
@@ -366,12 +370,7 @@ namespace garsavo
 					fs.Close();
 				}
 
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(path);
-				// Returns null on an empty tree, so Save throws and the method reports failure
-				// through Error.
-				XmlDocument doc = this.GetXmlDocument();
-				doc.Save(sw);
-				sw.Close();
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(path)) doc.Save(sw);
 			}
 			catch (Exception ex)
 			{

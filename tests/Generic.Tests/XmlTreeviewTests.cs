@@ -36,12 +36,13 @@ namespace Generic.Tests {
 			for (int i = 0; i < 5; i++) mxtvTree.ImageList.Images.Add(new Bitmap(1, 1));
 			mxtvTree.TreeNodeImages["office"] = 1;
 			mxtvTree.TreeNodeSelectedImages["office"] = 2;
+			mxtvTree.TreeNodeImages["offices"] = 0;
 			mxtvTree.DefaultImageIndex = 3;
 			mxtvTree.DefaultSelectedImageIndex = 4;
 			Assert.True(mxtvTree.LoadXml(msFile));
 			TreeNode tnOffice = mxtvTree.Nodes[0].Nodes[1];
 			Assert.Equal(new[] { "LeedsYork", "York", "York" }, new[] { mxtvTree.Nodes[0].Text, tnOffice.Text, tnOffice.Nodes[0].Text });
-			Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { tnOffice.ImageIndex, tnOffice.SelectedImageIndex, tnOffice.Nodes[0].ImageIndex, tnOffice.Nodes[0].SelectedImageIndex });
+			Assert.Equal(new[] { 1, 2, 3, 4, 0, 4 }, new[] { tnOffice.ImageIndex, tnOffice.SelectedImageIndex, tnOffice.Nodes[0].ImageIndex, tnOffice.Nodes[0].SelectedImageIndex, mxtvTree.Nodes[0].ImageIndex, mxtvTree.Nodes[0].SelectedImageIndex });
 			mxtvTree.TreeNodeTextSource = TreeNodeTextSources.XmlNodeAttribute;
 			mxtvTree.XmlAttributeName = "id";
 			Assert.True(mxtvTree.LoadXml(Document("<offices id=\"all\"><office id=\"1\" /><office id=\"2\" /></offices>")));
@@ -54,6 +55,8 @@ namespace Generic.Tests {
 		public void FailedLoadsSetErrorAndAGoodLoadAfterThemSucceeds() {
 			Assert.False(mxtvTree.LoadXml(msFile + ".missing"));
 			Assert.IsType<FileNotFoundException>(mxtvTree.Error);
+			Assert.False(mxtvTree.LoadXml(Path.Combine(msFile + ".missing", "offices.xml")));
+			Assert.IsType<DirectoryNotFoundException>(mxtvTree.Error);
 			File.WriteAllText(msFile + ".bad", "<offices><office>");
 			Assert.False(mxtvTree.LoadXml(msFile + ".bad"));
 			File.Delete(msFile + ".bad");
@@ -92,6 +95,9 @@ namespace Generic.Tests {
 			Assert.Equal(xdEdited.OuterXml, xdSaved.DocumentElement.OuterXml);
 			Assert.True(mxtvTree.LoadXml(Document("<office id=\"3\">Hull</office>")));
 			Assert.Equal("<office id=\"3\">Hull</office>", mxtvTree.GetXmlDocument().OuterXml);
+			mxtvTree.Nodes.Clear();
+			Assert.False(mxtvTree.SaveXmlToDisk(msFile));
+			Assert.Contains("Ripon", File.ReadAllText(msFile));
 		}
 
 		[Fact]
