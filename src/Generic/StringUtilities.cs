@@ -885,17 +885,17 @@ namespace Generic {
 		public static string doDecodePaymentType(string psPaymentType){
 			// The codes match exactly and with case; anything else, null included, gives an empty
 			// string.
-			if ("C".Equals(psPaymentType)) {
+			if (PaymentType.Cash.Equals(psPaymentType)) {
 				return "Cash";
-			}else if ("Q".Equals(psPaymentType)) {
+			}else if (PaymentType.Cheque.Equals(psPaymentType)) {
 				return "Cheque";
-			}else if ("R".Equals(psPaymentType)) {
+			}else if (PaymentType.CreditCard.Equals(psPaymentType)) {
 				return "Card";
-			}else if ("T".Equals(psPaymentType)) {
+			}else if (PaymentType.Tab.Equals(psPaymentType)) {
 				return "Tab";
-			}else if ("S".Equals(psPaymentType)) {
+			}else if (PaymentType.InShop.Equals(psPaymentType)) {
 				return "In Shop";
-			}else if ("V".Equals(psPaymentType)) {
+			}else if (PaymentType.Voucher.Equals(psPaymentType)) {
 				return "Voucher";
 			}
 			return "";
