@@ -358,8 +358,7 @@ namespace Generic {
 			// Blank items are skipped, yet i still ends at the full count, so the message always
 			// reports ia of ia.
 			for (i = 0; i < ia ; i++) {
-				if (((System.Object)lbSentInListBox.Items[i]).ToString().Trim().Length != 0) fileIn.WriteLine
-																												  (((System.Object)lbSentInListBox.Items[i]).ToString());
+				if (lbSentInListBox.Items[i].ToString().Trim().Length != 0) fileIn.WriteLine(lbSentInListBox.Items[i].ToString());
 			}
 			fileIn.Flush();
 			fileIn.Close();

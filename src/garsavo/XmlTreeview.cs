@@ -328,7 +328,7 @@ namespace garsavo
 		public string GetTreeNodeAttribute(TreeNode tNode, string attName)
 		{
 			XmlElement xe = (XmlElement)tNode.Tag;
-			return xe.Attributes[attName].Value.ToString();
+			return xe.Attributes[attName].Value;
 		}
 
 		/// <summary>
@@ -346,7 +346,7 @@ namespace garsavo
 		public string GetTreeNodeInnerText(TreeNode tNode)
 		{
 			XmlElement xe = (XmlElement)tNode.Tag;
-			return xe.InnerText.ToString();
+			return xe.InnerText;
 		}
 
 		/// <summary>
@@ -429,7 +429,7 @@ namespace garsavo
 				{
 					TreeNode t = inTreeNode.Nodes[i];
 					XmlElement xl = (XmlElement)t.Tag;
-					XmlElement newElement = (XmlElement)inXmlNode.OwnerDocument.CreateElement(xl.Name);
+					XmlElement newElement = inXmlNode.OwnerDocument.CreateElement(xl.Name);
 					XmlNode cn = inXmlNode.AppendChild(newElement);
 					// Only an element without child elements takes its text, so a parent does not
 					// repeat its descendants' text.
