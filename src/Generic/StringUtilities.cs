@@ -124,13 +124,12 @@ namespace Generic {
 			aMonths[10] = "Nov";
 			aMonths[11] = "Dec";
 
-			string[] sMonths = aMonths;
 			int i = 1;
 			string szNumericDateString = psShort3CharMonthDate;
 			string szShort3CharMonthDate = psShort3CharMonthDate;
 			// Stops at the first month name that changes the string, so "12-Apr-2008" gives
 			// "12-04-2008"; with no match the input comes back unchanged.
-			foreach(String month in sMonths) {
+			foreach(String month in aMonths) {
 				szNumericDateString = psShort3CharMonthDate.Replace(month, i.ToString().PadLeft(2, '0'));
 				if (szShort3CharMonthDate != szNumericDateString) {
 					break;
@@ -156,12 +155,11 @@ namespace Generic {
 			aMonths[10] = "Nov";
 			aMonths[11] = "Dec";
 
-			string[] sMonths = aMonths;
 			// Expects "dd-mm-yyyy"; characters 3 and 4 are the month, so "12-04-2008" gives
 			// "12-Apr-2008". Any other layout throws or gives a wrong month.
 			string szMonth = psNumericDate.Substring(3, 2);
 			int iMonth = Convert.ToInt16(szMonth);
-			return  psNumericDate.Substring(0, 3) + sMonths[iMonth - 1] + psNumericDate.Substring(5, 5);
+			return  psNumericDate.Substring(0, 3) + aMonths[iMonth - 1] + psNumericDate.Substring(5, 5);
 
 		}
 
@@ -192,7 +190,6 @@ namespace Generic {
 			// The search ignores case and uses the first occurrence, so for "a OR b OR c" the left
 			// side is "a" and the right side "b OR c".
 			int iOperatorCharacterPosition = szOriginalString.ToUpper().IndexOf(szOperator.ToUpper());
-			int OriginalStringLength = szOriginalString.Length;
 
 			//throw exception if no returned element positions can be found
 			if (iOperatorCharacterPosition == -1) {
@@ -320,11 +317,9 @@ namespace Generic {
 		/// break is always written after the string.
 		/// </summary>
 		public static void SaveStringToFile(string psString, string szFileName, bool pbAddTo) {
-			string sPath = szFileName;
-
 			FileStream FileDescriptor;
-			if (pbAddTo) FileDescriptor = new FileStream(sPath, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.Write, 8192);
-			else FileDescriptor = new FileStream (sPath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write, 8192);
+			if (pbAddTo) FileDescriptor = new FileStream(szFileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.Write, 8192);
+			else FileDescriptor = new FileStream (szFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write, 8192);
 
 			StreamWriter fileIn = new StreamWriter(FileDescriptor);
 			fileIn.WriteLine(psString);
@@ -347,11 +342,10 @@ namespace Generic {
 
 		public static string SaveListBoxToFile(ref System.Windows.Forms.ListBox lbSentInListBox, string szFileName) {
 			int ia = lbSentInListBox.Items.Count;
-			string sPath = szFileName;
 
 			// Open/Create the file and write the values out.
 			FileStream FileDescriptor = new FileStream
-				(sPath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write, 8192);
+				(szFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write, 8192);
 
 			StreamWriter fileIn = new StreamWriter(FileDescriptor);
 			int i;
@@ -447,8 +441,7 @@ namespace Generic {
 				// Opened with FileShare.ReadWrite so a file still being written by another process
 				// can be read.
 				FileStream fs=new FileStream(psFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-				StreamReader sr=new StreamReader(fs);
-				TextReader TExtFile = sr;
+				TextReader TExtFile = new StreamReader(fs);
 				string sCurrentLine = "";
 				while ((sCurrentLine = TExtFile.ReadLine() ) != null && !bFound) {
 					// The match is case sensitive, unlike the other searches here.
