@@ -120,12 +120,12 @@ namespace Generic {
 		public static string[] GetADataRowAsStringArray(System.Data.SqlClient.SqlCommand cmd) {
 			// SingleRow returns at most one row; with no rows, each entry stays null.
 			System.Data.SqlClient.SqlDataReader read = cmd.ExecuteReader(System.Data.CommandBehavior.SingleRow);
-			String[]names=new String[read.FieldCount];
+			String[]values=new String[read.FieldCount];
 			if (read.Read()) {
-				for (int i = 0; i < names.Length; i++) names[i] = read[i].ToString();
+				for (int i = 0; i < values.Length; i++) values[i] = read[i].ToString();
 			}
 			read.Close();
-			return names;
+			return values;
 		}
         
 		public static void PopulateADropDownListBox(ref DropDownList ddlGeneric, System.Data.SqlClient.SqlCommand cmdGeneric) {

@@ -651,13 +651,13 @@ namespace Generic {
 			spTextToFind = spTextToFind.ToUpper();
 			spTextToSearch = spTextToSearch.ToUpper();
 			int iOccuranceCounter = 0;
-			int iPreviousLen = -1;
+			int iPreviousPosition = -1;
 			do {
 				// Each search starts one past the last hit, so overlapping matches count: "AA" in
 				// "AAA" gives 2. An empty search text makes the loop never end.
-				iPreviousLen = spTextToSearch.IndexOf(spTextToFind, iPreviousLen + 1);
-				if (iPreviousLen != -1) iOccuranceCounter++;
-			} while (iPreviousLen != -1);
+				iPreviousPosition = spTextToSearch.IndexOf(spTextToFind, iPreviousPosition + 1);
+				if (iPreviousPosition != -1) iOccuranceCounter++;
+			} while (iPreviousPosition != -1);
 			return iOccuranceCounter;
 		}
 
@@ -867,11 +867,11 @@ namespace Generic {
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.LoadXml(psPassedInString);
-			XmlNodeList nCustomers = doc.GetElementsByTagName(sTagName);
+			XmlNodeList nElements = doc.GetElementsByTagName(sTagName);
 			// Only the first matching element is read; with none the cast gives null and InnerText
 			// throws.
-			XmlElement customer = (XmlElement)nCustomers[0]; //to return the zeroth one of our list !
-			return customer.InnerText;
+			XmlElement element = (XmlElement)nElements[0]; //to return the zeroth one of our list !
+			return element.InnerText;
 		}
 
 		public static string doDecodePaymentType(string psPaymentType){
